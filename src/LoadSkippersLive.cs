@@ -268,6 +268,8 @@ public class LoadSkippersLive : MonoBehaviour
 
                     }
                     viewBoats [i] = true;
+                    skipperCamera = skippers [json [i] ["skipperInshoreTT"].ToString ()];
+                    Camera.main.transform.parent = skipperCamera;
                 }
             
                 GUILayout.EndHorizontal ();
