@@ -39,7 +39,7 @@ static class Host
     public static string[] Rows() =>
         Engine.Controls.GroupBy(c => c.Row).Select(r => string.Join("|", r.Select(c => c.Label))).ToArray();
 
-    public static Color ColorOf(string label) => Engine.Controls.Last(c => c.Label == label).Color;
+    public static Color ColorOf(string label) => Engine.Controls.First(c => c.Label == label).Color;
 
     public static T[] All<T>() where T : UnityEngine.Object => (T[])UnityEngine.Object.FindObjectsOfType(typeof(T));
 

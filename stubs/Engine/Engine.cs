@@ -69,6 +69,8 @@ namespace UnityEngine
                 Object.Destroy(child.gameObject);
             g.transform.parent?.children.Remove(g.transform);
             Scene.Remove(g);
+            foreach (Component c in g.components)
+                c.destroyed = true;
         }
 
         internal static Object Copy(Object original, Action<Transform> place)
