@@ -40,7 +40,7 @@ public static class Scenes
                 replay.f = font;
                 replay.skipper = Skipper();
                 replay.leg = Prefab("leg");
-                replay.infowindow = Prefab("infowindow", typeof(GUIText), typeof(GUITexture), typeof(infowindow));
+                replay.infowindow = InfoWindow("infowindow");
                 break;
             case "LoadSkippersLive":
                 MainCamera();
@@ -48,8 +48,8 @@ public static class Scenes
                 live.f = font;
                 live.skipper = Skipper();
                 live.leg = Prefab("leg");
-                live.infowindow = Prefab("infowindow", typeof(GUIText), typeof(GUITexture), typeof(infowindow));
-                live.infowindowLeg = Prefab("infowindowLeg", typeof(GUIText), typeof(GUITexture), typeof(infowindow));
+                live.infowindow = InfoWindow("infowindow");
+                live.infowindowLeg = InfoWindow("infowindowLeg");
                 live.redTexture = new Texture2D(1, 1) { name = "red" };
                 live.sunnySkybox = RenderSettings.skybox = new Material { name = "Sunny" };
                 live.cloudySkybox = new Material { name = "Cloudy" };
@@ -105,6 +105,8 @@ public static class Scenes
     }
 
     static Transform Prefab(string name, params Type[] components) => Engine.Prefab(new GameObject(name, components)).transform;
+
+    static Transform InfoWindow(string name) => Prefab(name, typeof(GUIText), typeof(GUITexture), typeof(infowindow));
 
     static Transform Skipper()
     {

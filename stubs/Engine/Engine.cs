@@ -106,7 +106,7 @@ namespace UnityEngine
             Active().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 
         // Calls a method by name, private ones included; null when the object has none.
-        public static object Call(object target, string method, params object[] args)
+        internal static object Call(object target, string method, params object[] args)
         {
             MethodInfo m = target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic,
                 args.Select(a => a.GetType()).ToArray());
