@@ -222,7 +222,7 @@ namespace UnityEngine
 
     public class Animator : Component
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
         public void SetBool(string name, bool value) => bools[name] = value;
 
@@ -230,7 +230,12 @@ namespace UnityEngine
 
         internal override string State() => string.Join(" ", bools.Select(b => b.Key + "=" + b.Value));
 
-        internal override Component Copy() => new Animator();
+        internal override Component Copy()
+        {
+            Animator a = (Animator)base.Copy();
+            a.bools = new Dictionary<string, bool>(bools);
+            return a;
+        }
     }
 
     public class GUIText : Component
