@@ -13,6 +13,7 @@ public class EventRanking : MonoBehaviour {
 	public bool showGlobalRanking=false;
 
 	private Rect windowRect;
+	private Texture2D background;
 
 	private Vector2 scrollPosition;
 	private Vector2 scrollCountries;
@@ -57,7 +58,10 @@ public class EventRanking : MonoBehaviour {
 			GUI.enabled=true;
 			GUI.skin.button.fontSize = 30;
 			GUIStyle genericBox = new GUIStyle ();
-			genericBox.normal.background = MakeTex (600, 1, new Color (0f, 0f, 0f, 0.8f));
+			// Made once: a texture made on every GUI pass would never be freed.
+			if (background == null)
+				background = MakeTex (600, 1, new Color (0f, 0f, 0f, 0.8f));
+			genericBox.normal.background = background;
 
 
 			GUI.depth = -10;

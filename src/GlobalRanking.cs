@@ -12,6 +12,7 @@ public class GlobalRanking : MonoBehaviour
     public bool showGlobalRanking;
 
     Rect windowRect;
+    Texture2D background;
     Vector2 scrollPosition;
     Vector2 scrollCountries;
     Matrix4x4 matrix;
@@ -55,7 +56,10 @@ public class GlobalRanking : MonoBehaviour
 
             GUIStyle bStyle = new GUIStyle();
             // A 600x1 texture in 80% opaque black gives the window its translucent background.
-            bStyle.normal.background = MakeTex(600, 1, new Color(0f, 0f, 0f, 0.8f));
+            // Made once: a texture made on every GUI pass would never be freed.
+            if (background == null)
+                background = MakeTex(600, 1, new Color(0f, 0f, 0f, 0.8f));
+            bStyle.normal.background = background;
 
             GUI.depth = -10;
 

@@ -41,9 +41,9 @@ public class LoadEvents : MonoBehaviour {
 		for (int i=0; i<json.Count; i++) {			
 			Transform eventObject = Instantiate(evento) as Transform;
 			eventObject.parent = Camera.main.transform; 	
-			// "position" holds "x;y" as text; "3.5;-2" places the marker at (3.5, -2, 20) in front
-			// of the camera it follows.
-			eventObject.localPosition = new Vector3(float.Parse(json[i]["position"].ToString().Split(';')[0]),float.Parse(json[i]["position"].ToString().Split(';')[1]),20);
+			// "position" holds "x;y" as text with a '.' decimal point whatever the locale; "3.5;-2"
+			// places the marker at (3.5, -2, 20) in front of the camera it follows.
+			eventObject.localPosition = new Vector3(float.Parse(json[i]["position"].ToString().Split(';')[0], System.Globalization.CultureInfo.InvariantCulture),float.Parse(json[i]["position"].ToString().Split(';')[1], System.Globalization.CultureInfo.InvariantCulture),20);
 			eventObject.GetComponent<clickEvent>().eventId = json[i]["idEventoInshoreTT"].ToString();
 			eventObject.GetComponent<clickEvent>().name = json[i]["name"].ToString();
 			eventObject.GetComponent<clickEvent>().country = json[i]["country"].ToString();

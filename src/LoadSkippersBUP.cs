@@ -28,6 +28,10 @@ public class LoadSkippersBUP : MonoBehaviour {
 
 	private float kRadiusOfEarth = 6000;
 
+	// The race's origin: the first boat's start, rounded to one decimal, set in loadJson.
+	private float latitudOrigen;
+	private float longitudOrigen;
+
 	private Vector3 camPosition;
 	private Vector3 prevLoc;
 	private Vector3 curLoc;
@@ -95,18 +99,19 @@ public class LoadSkippersBUP : MonoBehaviour {
 			for (int i = 0; i < json.Count; i++)
 			{
 				// Skippers
-				string position = json[i]["tracking"][index]["position"].ToString();
+				// A boat whose track has ended stays at its last sample.
+				int last = json[i]["tracking"].Count - 1;
+				string position = json[i]["tracking"][Math.Min(index, last)]["position"].ToString();
 
-				// Only the digits after the first '.' are kept, so whole degrees are discarded and
-				// a value such as 43.4567 becomes 0.4567; positions must be "lat;lon" with a '.'
-				// in each part or Split(...)[1] throws.
-				float latitud = float.Parse("0." + position.Split(';')[0].Split('.')[1], CultureInfo.InvariantCulture);
-				float latitudRounded = (float) Math.Round(latitud, 1);
-				float longitud = float.Parse("0." + position.Split(';')[1].Split('.')[1], CultureInfo.InvariantCulture);
-				float longitudRounded = (float) Math.Round(longitud, 1);
+				// Only the part after the whole degrees is kept, with its sign, so 43.4567 becomes
+				// 0.4567 and -3.0105 becomes -0.0105; positions must be "lat;lon".
+				float latitud = (float) (double.Parse(position.Split(';')[0], CultureInfo.InvariantCulture) % 1);
+				float latitudRounded = latitudOrigen;
+				float longitud = (float) (double.Parse(position.Split(';')[1], CultureInfo.InvariantCulture) % 1);
+				float longitudRounded = longitudOrigen;
 
-				// Subtracting the value rounded to one decimal keeps the offset within ±0.05; with
-				// sizeRatio 70000, 0.4567 gives (0.4567 - 0.5) * 70000 ≈ -3031 world units.
+				// Every boat and mark is placed from the same origin; with sizeRatio 70000 and an
+				// origin of 0.5, 0.4567 gives (0.4567 - 0.5) * 70000 ≈ -3031 world units.
 				float latitudScaled = (latitud - latitudRounded) * sizeRatio;
 				float longitudScaled = (longitud - longitudRounded) * sizeRatio;
 
@@ -119,9 +124,9 @@ public class LoadSkippersBUP : MonoBehaviour {
 				t.position = Vector3.Lerp(t.position, new Vector3(longitudScaled, 0, latitudScaled), Time.deltaTime * 30);
 
 				// Infowindows (game object)
-				string positionInfo = json[i]["tracking"][index+1]["position"].ToString();
-				float latitudInfo = float.Parse("0." + positionInfo.Split(';')[0].Split('.')[1], CultureInfo.InvariantCulture);
-				float longitudInfo = float.Parse("0." + positionInfo.Split(';')[1].Split('.')[1], CultureInfo.InvariantCulture);
+				string positionInfo = json[i]["tracking"][Math.Min(index+1, last)]["position"].ToString();
+				float latitudInfo = (float) (double.Parse(positionInfo.Split(';')[0], CultureInfo.InvariantCulture) % 1);
+				float longitudInfo = (float) (double.Parse(positionInfo.Split(';')[1], CultureInfo.InvariantCulture) % 1);
 				// Both points are 0.x values with whole degrees removed, passed as degrees; the
 				// result in nautical miles is multiplied by 3600, which reads as knots when
 				// samples are one second apart.
@@ -133,7 +138,7 @@ public class LoadSkippersBUP : MonoBehaviour {
 			// One track sample is consumed per frame for all boats at once, so playback speed
 			// follows targetFrameRate (20) rather than wall time.
 			index++;
-			if (Input.GetKey("1"))
+			if (Input.GetKeyDown("1"))
 			{
 				Camera.main.transform.parent = skipperCamera;
 				Camera.main.transform.localPosition = new Vector3(150, 55, -55);
@@ -141,7 +146,7 @@ public class LoadSkippersBUP : MonoBehaviour {
 				sounds[1].Stop();
 				sounds[2].Play();
 			}
-			if (Input.GetKey("2"))
+			if (Input.GetKeyDown("2"))
 			{
 				Camera.main.transform.parent = skipperCamera;
 				Camera.main.transform.localPosition = new Vector3(-30, 10, 20);
@@ -186,13 +191,18 @@ public class LoadSkippersBUP : MonoBehaviour {
 		{
 			string position = json[i]["tracking"][0]["position"].ToString();
 
-			float latitud = float.Parse("0." + position.Split(';')[0].Split('.')[1], CultureInfo.InvariantCulture);
-			// The spawn position rounds to three decimals while Update and the legs round to one,
-			// so these two offsets differ and boats lerp toward their tracked place after the
-			// first frame.
+			float latitud = (float) (double.Parse(position.Split(';')[0], CultureInfo.InvariantCulture) % 1);
+			// The spawn position rounds to three decimals while Update and the legs use the race's
+			// origin, so these two offsets differ and boats lerp toward their tracked place after
+			// the first frame.
 			float latitudRounded = (float) Math.Round(latitud, 3);
-			float longitud = float.Parse("0." + position.Split(';')[1].Split('.')[1], CultureInfo.InvariantCulture);
+			float longitud = (float) (double.Parse(position.Split(';')[1], CultureInfo.InvariantCulture) % 1);
 			float longitudRounded = (float) Math.Round(longitud, 3);
+			if (i == 0)
+			{
+				latitudOrigen = (float) Math.Round(latitud, 1);
+				longitudOrigen = (float) Math.Round(longitud, 1);
+			}
 
 			latitud = (latitud - latitudRounded) * sizeRatio;
 			longitud = (longitud - longitudRounded) * sizeRatio;
@@ -232,10 +242,10 @@ public class LoadSkippersBUP : MonoBehaviour {
 			if (sentido.Equals(string.Empty))
 			{
 				string positionInicio = json2[i]["posicionExtremoInicio"].ToString();
-				float latitudInicio = float.Parse("0." + positionInicio.Split(';')[0].Split('.')[1], CultureInfo.InvariantCulture);
-				float latitudRoundedInicio = (float) Math.Round(latitudInicio, 1);
-				float longitudInicio = float.Parse("0." + positionInicio.Split(';')[1].Split('.')[1], CultureInfo.InvariantCulture);
-				float longitudRoundedInicio= (float) Math.Round(longitudInicio, 1);
+				float latitudInicio = (float) (double.Parse(positionInicio.Split(';')[0], CultureInfo.InvariantCulture) % 1);
+				float latitudRoundedInicio = latitudOrigen;
+				float longitudInicio = (float) (double.Parse(positionInicio.Split(';')[1], CultureInfo.InvariantCulture) % 1);
+				float longitudRoundedInicio = longitudOrigen;
 
 				latitudInicio = (latitudInicio - latitudRoundedInicio) * sizeRatio;
 				longitudInicio = (longitudInicio - longitudRoundedInicio) * sizeRatio;
@@ -248,11 +258,11 @@ public class LoadSkippersBUP : MonoBehaviour {
 				legs.Add(tInicio);
 
 				string positionFin = json2[i]["posicionExtremoFin"].ToString();
-				float latitudFin = float.Parse("0." + positionFin.Split(';')[0].Split('.')[1], CultureInfo.InvariantCulture);
-				float latitudRoundedFin = (float) Math.Round(latitudFin, 1);
+				float latitudFin = (float) (double.Parse(positionFin.Split(';')[0], CultureInfo.InvariantCulture) % 1);
+				float latitudRoundedFin = latitudOrigen;
 				
-				float longitudFin = float.Parse("0." + positionFin.Split(';')[1].Split('.')[1], CultureInfo.InvariantCulture);
-				float longitudRoundedFin = (float) Math.Round(longitudFin, 1);
+				float longitudFin = (float) (double.Parse(positionFin.Split(';')[1], CultureInfo.InvariantCulture) % 1);
+				float longitudRoundedFin = longitudOrigen;
 
 				latitudFin = (latitudFin - latitudRoundedFin) * sizeRatio;
 				longitudFin = (longitudFin - longitudRoundedFin) * sizeRatio;
@@ -266,11 +276,11 @@ public class LoadSkippersBUP : MonoBehaviour {
 			else
 			{
 				string positionInicio = json2[i]["posicionExtremoInicio"].ToString();
-				float latitudInicio = float.Parse("0." + positionInicio.Split(';')[0].Split('.')[1], CultureInfo.InvariantCulture);
-				float latitudRoundedInicio = (float) Math.Round(latitudInicio, 1);
+				float latitudInicio = (float) (double.Parse(positionInicio.Split(';')[0], CultureInfo.InvariantCulture) % 1);
+				float latitudRoundedInicio = latitudOrigen;
 				
-				float longitudInicio = float.Parse("0." + positionInicio.Split(';')[1].Split('.')[1], CultureInfo.InvariantCulture);
-				float longitudRoundedInicio = (float) Math.Round(longitudInicio, 1);
+				float longitudInicio = (float) (double.Parse(positionInicio.Split(';')[1], CultureInfo.InvariantCulture) % 1);
+				float longitudRoundedInicio = longitudOrigen;
 
 				latitudInicio = (latitudInicio - latitudRoundedInicio) * sizeRatio;
 				longitudInicio = (longitudInicio - longitudRoundedInicio) * sizeRatio;
@@ -294,9 +304,9 @@ public class LoadSkippersBUP : MonoBehaviour {
 	double distance(double lat1, double lon1, double lat2, double lon2, char unit) {
 		double theta = lon1 - lon2;
 		double dist = Math.Sin(deg2rad(lat1)) * Math.Sin(deg2rad(lat2)) + Math.Cos(deg2rad(lat1)) * Math.Cos(deg2rad(lat2)) * Math.Cos(deg2rad(theta));
-		// Identical points can push dist slightly above 1 through rounding, which makes Acos
-		// return NaN.
-		dist = Math.Acos(dist);
+		// Identical points can push dist slightly above 1 through rounding, so it is capped at 1
+		// before Acos.
+		dist = Math.Acos(Math.Min(dist, 1));
 		dist = rad2deg(dist);
 		dist = dist * 60 * 1.1515;
 		if (unit == 'K') {

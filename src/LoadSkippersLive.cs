@@ -55,6 +55,9 @@ public class LoadSkippersLive : MonoBehaviour
     private bool playingOnboard;
     public float acel = 1;
     int sizeRatio = 90000;
+    // The origin of every boat and mark: the first position received, rounded to one decimal.
+    float xzero = float.NaN;
+    float yzero = float.NaN;
     float kRadiusOfEarth = 6000;
     bool firstTime = true;
     private WebSocket w;
@@ -218,7 +221,7 @@ public class LoadSkippersLive : MonoBehaviour
                 GUI.backgroundColor = Color.black;
             skyboxStates [1] = GUILayout.Toggle (skyboxStates [1], "Cloudy", "button");
             if (skyboxStates [1]) {
-                if (!sunny)
+                if (!cloudy)
                     RenderSettings.skybox = cloudySkybox;
                 
                 skyboxStates [0] = false;
@@ -355,7 +358,7 @@ public class LoadSkippersLive : MonoBehaviour
                 skipperCamera.FindChild ("Model").FindChild ("Blue26").FindChild ("Spinaker").GetComponent<Animator> ().SetBool ("spi", true);  
             }
 
-            if (Input.GetKey ("1")) {
+            if (Input.GetKeyDown ("1")) {
                 Camera.main.transform.parent = skipperCamera;
                 Camera.main.transform.localPosition = new Vector3 (150, 55, -55);
                 sounds [0].Stop ();
@@ -364,7 +367,7 @@ public class LoadSkippersLive : MonoBehaviour
                 onboard = false;
             }
 
-            if (Input.GetKey ("2")) {
+            if (Input.GetKeyDown ("2")) {
                 Camera.main.transform.parent = skipperCamera;
                 Camera.main.transform.localPosition = new Vector3 (-30, 10, 20);
                 sounds [0].Play ();
@@ -373,7 +376,7 @@ public class LoadSkippersLive : MonoBehaviour
                 onboard = false;
             }
 
-            if (Input.GetKey ("3")) {
+            if (Input.GetKeyDown ("3")) {
                 Camera.main.transform.parent = skipperCamera;
                 Camera.main.transform.localPosition = new Vector3 (0, 2, -5);
                 Camera.main.transform.localRotation = Quaternion.identity;
@@ -404,8 +407,8 @@ public class LoadSkippersLive : MonoBehaviour
                     Camera.main.transform.Rotate (0f, -2f, 0f);
                 }
             } else {
-                Camera.main.transform.position += Vector3.forward * 20 * Time.deltaTime * joyPad.x;
-                Camera.main.transform.position += Vector3.right * 20 * Time.deltaTime * joyPad.y;
+                Camera.main.transform.position += Vector3.forward * 20 * Time.deltaTime * joyPad.y;
+                Camera.main.transform.position += Vector3.right * 20 * Time.deltaTime * joyPad.x;
                 if (Input.GetKey (KeyCode.RightArrow)) {
                     Camera.main.transform.position += Vector3.right * 20 * Time.deltaTime;
                 }
@@ -490,8 +493,9 @@ public class LoadSkippersLive : MonoBehaviour
 
         Camera.main.transform.LookAt (skipperCamera);
         onboard = false;
-        // The boats list shows index 1 as selected, to match the followed boat.
-        viewBoats [1] = true;
+        // The boats list shows index 1 as selected, to match the followed boat, when there is one.
+        if (json.Count > 1)
+            viewBoats [1] = true;
 
 
         string url2 = "http://localhost:8080/WebSocketServer/ServletLegs?raceId=8888e8e0-8f60-0132-9ae2-10b11c4ed8fd";
@@ -552,8 +556,8 @@ public class LoadSkippersLive : MonoBehaviour
         // arrived yet.
         loaded = true;
 			
-        // Mathf.Sin and Mathf.Cos take radians, so wd is used here as a radian value.
-        wdq = Quaternion.LookRotation(new Vector3(Mathf.Sin(wd), 5, Mathf.Cos(wd)));
+        // wd is in degrees; Mathf.Sin and Mathf.Cos take radians.
+        wdq = Quaternion.LookRotation(new Vector3(Mathf.Sin(wd * Mathf.Deg2Rad), 5, Mathf.Cos(wd * Mathf.Deg2Rad)));
 
 
         w = new WebSocket (new Uri ("ws://localhost:8080/WebSocketServer/TestServlet"));
@@ -591,7 +595,7 @@ public class LoadSkippersLive : MonoBehaviour
     {
         double theta = lon1 - lon2;
         double dist = Math.Sin (deg2rad (lat1)) * Math.Sin (deg2rad (lat2)) + Math.Cos (deg2rad (lat1)) * Math.Cos (deg2rad (lat2)) * Math.Cos (deg2rad (theta));
-        dist = Math.Acos (dist);
+        dist = Math.Acos (Math.Min (dist, 1));
         dist = rad2deg (dist);
         dist = dist * 60 * 1.1515;
         if (unit == 'K') {
@@ -630,15 +634,16 @@ public class LoadSkippersLive : MonoBehaviour
     private void updateSkipper (string[] parameters)
     {
         string wgs84xy = parameters [3].ToString ();
-        // Only the digits after the dot are kept, so the whole-degree part is dropped. Each
-        // coordinate must contain a dot, and the pair must be separated by ';', or the indexing
-        // throws.
-        float x = float.Parse ("0."+ wgs84xy.Split(";"[0])[0].Split ("." [0]) [1], CultureInfo.InvariantCulture);
-        // Rounding to one decimal gives a local origin. For example, x = 0.3852 gives xzero = 0.4,
-        // and the remainder -0.0148 times 90000 is -1332 units.
-        float xzero = (float)Math.Round (x, 1);
-        float y = float.Parse ("0."+ wgs84xy.Split(";"[0])[1].Split ("." [0]) [1], CultureInfo.InvariantCulture);
-        float yzero = (float)Math.Round (y, 1);
+        // Only the part after the whole degrees is kept, with its sign. The pair must be
+        // separated by ';', or the indexing throws.
+        float x = (float)(double.Parse (wgs84xy.Split(";"[0])[0], CultureInfo.InvariantCulture) % 1);
+        // The first position rounded to one decimal is the origin. For example, x = 0.3852 with
+        // xzero = 0.4 leaves -0.0148, and times 90000 that is -1332 units.
+        if (float.IsNaN (xzero))
+            xzero = (float)Math.Round (x, 1);
+        float y = (float)(double.Parse (wgs84xy.Split(";"[0])[1], CultureInfo.InvariantCulture) % 1);
+        if (float.IsNaN (yzero))
+            yzero = (float)Math.Round (y, 1);
 
         float XRemain = (x-xzero) * sizeRatio;
         float YRemain = (y-yzero) * sizeRatio;
@@ -651,10 +656,12 @@ public class LoadSkippersLive : MonoBehaviour
     private void updateLeg (string[] parameters)
     {
         string wgs84xy = parameters [3].ToString ();
-        float x = float.Parse ("0."+ wgs84xy.Split(";"[0])[0].Split ("." [0]) [1], CultureInfo.InvariantCulture);
-        float xzero = (float)Math.Round (x, 1);
-        float y = float.Parse ("0."+ wgs84xy.Split(";"[0])[1].Split ("." [0]) [1], CultureInfo.InvariantCulture);
-        float yzero = (float)Math.Round (y, 1);
+        float x = (float)(double.Parse (wgs84xy.Split(";"[0])[0], CultureInfo.InvariantCulture) % 1);
+        if (float.IsNaN (xzero))
+            xzero = (float)Math.Round (x, 1);
+        float y = (float)(double.Parse (wgs84xy.Split(";"[0])[1], CultureInfo.InvariantCulture) % 1);
+        if (float.IsNaN (yzero))
+            yzero = (float)Math.Round (y, 1);
 
         float XRemain = (x-xzero) * sizeRatio;
         float YRemain = (y-yzero) * sizeRatio;

@@ -32,6 +32,8 @@ public class LoadSkippersLive1 : MonoBehaviour {
 	bool sunny = true;
 	public float acel = 1f;
 	private int sizeRatio = 90000;
+	// The origin of every position: the first one received, rounded to one decimal.
+	float newLong = float.NaN, newLat = float.NaN;
 	bool firstTime = true;
 	int index = 1;
 	Dictionary<string, Transform> skippers = new Dictionary<string, Transform>();
@@ -77,8 +79,8 @@ public class LoadSkippersLive1 : MonoBehaviour {
 
 		GUILayout.BeginArea(new Rect(475,300,200,30));
 			GUILayout.BeginHorizontal();
-				if (GUILayout.Button(textFromServer)) {
-					// Every press starts a new coroutine and opens another socket.
+				if (GUILayout.Button(textFromServer) && w == null) {
+					// A press opens the socket unless one is already open; after an error it opens again.
 					StartCoroutine(openConnection());
 				}
 			GUILayout.EndHorizontal();
@@ -112,14 +114,15 @@ public class LoadSkippersLive1 : MonoBehaviour {
 			yield return 0;
 		}
 		w.Close();
+		w = null;
 	}
 
 	double distance(double lat1, double lon1, double lat2, double lon2, char unit) {
 		double theta = lon1 - lon2;
 		// This is the spherical law of cosines. For identical points, rounding can push the value
-		// just above 1, and Acos then returns NaN.
+		// just above 1, so it is capped at 1 before Acos.
 		double dist = Math.Sin(deg2rad(lat1)) * Math.Sin(deg2rad(lat2)) + Math.Cos(deg2rad(lat1)) * Math.Cos(deg2rad(lat2)) * Math.Cos(deg2rad(theta));
-		dist = Math.Acos(dist);
+		dist = Math.Acos(Math.Min(dist, 1));
 		dist = rad2deg(dist);
 		// Degrees of arc become statute miles: 60 nautical miles per degree, times 1.1515.
 		dist = dist * 60 * 1.1515;
@@ -156,20 +159,22 @@ public class LoadSkippersLive1 : MonoBehaviour {
 	void updateSkipper(string[] parameters) {
 
 		string longSplit = parameters[3].ToString();
-		// Only the digits after the '.' are kept and read as "0.xxx", so whole degrees are
-		// dropped. parameters[3] must look like "a.b;c.d", or Split/indexing throws. The value is
-		// then taken relative to the nearest tenth, which gives an offset in [-0.05, 0.05]. For
-		// example, "12.3456;..." gives 0.3456, which rounds to 0.3, leaving 0.0456.
-		float Long = float.Parse ("0." +longSplit.Split (';')[0].Split('.')[1], CultureInfo.InvariantCulture);
-		float newLong = (float)Math.Round(Long, 1);
+		// Only the part after the whole degrees is kept, with its sign, so whole degrees are
+		// dropped. parameters[3] must look like "a;b", or Split/indexing throws. The value is
+		// then taken relative to the origin. For example, "12.3456;..." gives 0.3456, and with
+		// an origin of 0.3 that leaves 0.0456.
+		float Long = (float)(double.Parse (longSplit.Split (';')[0], CultureInfo.InvariantCulture) % 1);
+		if (float.IsNaN(newLong))
+			newLong = (float)Math.Round(Long, 1);
 		float distLong = Long - newLong;
 
-		float Lat = float.Parse ("0." +longSplit.Split(';') [1].Split ('.')[1], CultureInfo.InvariantCulture);
-		float newLat = (float)Math.Round(Lat, 1);
+		float Lat = (float)(double.Parse (longSplit.Split(';') [1], CultureInfo.InvariantCulture) % 1);
+		if (float.IsNaN(newLat))
+			newLat = (float)Math.Round(Lat, 1);
 		float distLat = Lat - newLat;
 
 		// Latitude maps to x and longitude to z. With sizeRatio 90000, 0.0456 becomes about 4104
-		// units, and the largest offset of 0.05 becomes 4500.
+		// units.
 		float x = distLat * sizeRatio;
 		float z = distLong * sizeRatio;
 
@@ -182,12 +187,14 @@ public class LoadSkippersLive1 : MonoBehaviour {
 	void updateLeg(string[] parameters) {
 
 		string longSplit = parameters[3].ToString();
-		float Long = float.Parse ("0." +longSplit.Split (';')[0].Split('.')[1], CultureInfo.InvariantCulture);
-		float newLong = (float)Math.Round(Long, 1);
+		float Long = (float)(double.Parse (longSplit.Split (';')[0], CultureInfo.InvariantCulture) % 1);
+		if (float.IsNaN(newLong))
+			newLong = (float)Math.Round(Long, 1);
 		float distLong = Long - newLong;
 
-		float Lat = float.Parse ("0." +longSplit.Split(';') [1].Split ('.')[1], CultureInfo.InvariantCulture);
-		float newLat = (float)Math.Round(Lat, 1);
+		float Lat = (float)(double.Parse (longSplit.Split(';') [1], CultureInfo.InvariantCulture) % 1);
+		if (float.IsNaN(newLat))
+			newLat = (float)Math.Round(Lat, 1);
 		float distLat = Lat - newLat;
 
 		float x = distLat * sizeRatio;

@@ -118,10 +118,10 @@ public class SubCamera : MonoBehaviour {
 		float longi = float.Parse (position.Split(new char[] {';'})[1], CultureInfo.InvariantCulture);
 
 
-		// Longitude drives the X angle and latitude the Y angle, turning origin's position onto
-		// the globe.
+		// Longitude drives the X angle and latitude the Y angle, turning origin's position in its
+		// parent, the space of the line's points, onto the globe.
 		Quaternion currentRotation = Quaternion.Euler(longi, lat, 0);
-		Vector3 newPos = currentRotation * origin.transform.position;
+		Vector3 newPos = currentRotation * origin.transform.localPosition;
 		return newPos;
 	}
 		
@@ -149,7 +149,7 @@ public class SubCamera : MonoBehaviour {
 			int partEntera = 0;
 			int partDecimal = 0;
 			// A negative time counts down. Ceil rounds the minutes toward zero, so -75 s gives -1
-			// and 15, shown as "-01:15", and 75 s gives "01:15".
+			// and 15, shown as "-01:15", -30 s gives "-00:30" and 75 s gives "01:15".
 			if(raceTime >= 0){
 				partEntera = Mathf.FloorToInt (raceTime / 60);
 				partDecimal = Mathf.FloorToInt (raceTime - (partEntera * 60));
@@ -158,7 +158,7 @@ public class SubCamera : MonoBehaviour {
 				partDecimal = Mathf.CeilToInt (-raceTime + (partEntera * 60));
 			}
 
-			niceTime = string.Format("{0:00}:{1:00}", partEntera, partDecimal);
+			niceTime = string.Format("{0}{1:00}:{2:00}", raceTime < 0 ? "-" : "", Math.Abs(partEntera), partDecimal);
 
 			GUILayout.Button ("RACE TIME: " + niceTime);
 		GUILayout.EndHorizontal ();
@@ -298,10 +298,10 @@ public class SubCamera : MonoBehaviour {
 
 	public static Vector3 GetScale(Matrix4x4 m)
 	{
-		// Length of each row of the upper 3x3.
-		var x = Mathf.Sqrt(m.m00 * m.m00 + m.m01 * m.m01 + m.m02 * m.m02);
-		var y = Mathf.Sqrt(m.m10 * m.m10 + m.m11 * m.m11 + m.m12 * m.m12);
-		var z = Mathf.Sqrt(m.m20 * m.m20 + m.m21 * m.m21 + m.m22 * m.m22);
+		// Length of each column of the upper 3x3.
+		var x = Mathf.Sqrt(m.m00 * m.m00 + m.m10 * m.m10 + m.m20 * m.m20);
+		var y = Mathf.Sqrt(m.m01 * m.m01 + m.m11 * m.m11 + m.m21 * m.m21);
+		var z = Mathf.Sqrt(m.m02 * m.m02 + m.m12 * m.m12 + m.m22 * m.m22);
 
 		return new Vector3(x, y, z);
 	}
@@ -316,7 +316,7 @@ public class SubCamera : MonoBehaviour {
 		}
 			// A positive zoom moves the globe toward the camera and a negative one moves it away.
 			e.transform.position = Vector3.MoveTowards(e.transform.position, c.transform.position, zoom * 50 * Time.deltaTime);
-			// Recomputed because convertPosition reads origin's current world position.
+			// The points are in the globe's own space, so they stay on it as it moves.
 			for (int x = 0; x < tracking.Count; x++) {
 				line.SetPosition(x, convertPosition (tracking[x]));
 			}

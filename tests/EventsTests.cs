@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -32,6 +33,21 @@ public class EventsTests
         Assert.Equal("FRA", flag.GetComponent<SpriteRenderer>().sprite.texture.name);
         Host.Near(new Vector3(2.5f, -4, 0), flag.localPosition);
         Host.Near(new Vector3(0.01f, 0.01f, 0.01f), flag.localScale, 0.0001f);
+    }
+
+    [Fact]
+    public void Positions_read_the_same_where_the_decimal_mark_is_a_comma()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("es-ES");
+        try
+        {
+            Host.Near(new Vector3(4.5f, -1.5f, 20), Markers(null)[2].transform.localPosition);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

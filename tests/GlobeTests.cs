@@ -46,11 +46,11 @@ public class GlobeTests
         Assert.InRange(Quaternion.Angle(Quaternion.identity, ground.rotation), 1.99f, 2.01f);
         Engine.MouseDown = false;
         LineRenderer line = Host.All<LineRenderer>().Single();
-        Vector3 before = line.GetPosition(0);
         Engine.Scroll = new Vector2(0, 1);
         Host.Frames(1);
         Host.Near(new Vector3(0, 0, -2.5f), ground.position);
-        Assert.NotEqual(before, line.GetPosition(0));
+        // The points are in the turned and moved globe's own space: they stay where they were.
+        Host.Near(OnGlobe(43.37f, -3.05f), line.GetPosition(0));
     }
 
     [Fact]

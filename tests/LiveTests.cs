@@ -25,18 +25,21 @@ public class LiveTests
         Host.Build("LoadSkippersLive");
         Host.Frames(1);
         Assert.Equal(new[] { "Loading..." }, Host.Rows());
-        for (int i = 0; i < 60 && !Engine.Log.Contains("Received: x/b/B1-0/43.3200;-3.0100"); i++)
+        for (int i = 0; i < 60 && !Engine.Log.Contains("Received: x/b/B1-0/43.3200;-3.0491"); i++)
             Host.Frames(1);
         Host.Frames(2);
         Transform[] boats = Named("skipper(Clone)"), marks = Named("leg(Clone)");
         Assert.Equal(3, boats.Length);
-        // Line x/s/102/43.3223;-3.0114: 0.0114 and 0.0223 past the nearest tenth, times 90000.
-        Heading(new Vector3(1026, 0, 2007), boats[1]);
-        Heading(new Vector3(909, 0, 1872), boats[2]);
-        Heading(new Vector3(1350, 0, 2610), marks[2]);
+        // Line x/s/102/43.3223;-3.0505: 0.0223 north and 0.0505 west of the first line's 43.3;-3.0,
+        // times 90000; boat 103 at -3.0492 lies on the other side of -3.05.
+        Heading(new Vector3(-4545, 0, 2007), boats[1]);
+        Heading(new Vector3(-4428, 0, 1872), boats[2]);
+        Heading(new Vector3(-4869, 0, 2610), marks[2]);
         Assert.Equal(Vector3.zero, marks[1].position);
         Assert.NotEqual(Quaternion.Euler(0, 180, 0), boats[1].rotation);
         LoadSkippersLive live = Host.All<LoadSkippersLive>().Single();
+        // The wind of 330 degrees.
+        Assert.InRange(Quaternion.Angle(Quaternion.LookRotation(new Vector3(-0.5f, 5, 0.866f)), live.wdq), 0, 0.1f);
         foreach (Transform boat in boats)
             Assert.Equal(Quaternion.Angle(live.wdq, boat.rotation) > 120, Spinaker(boat).GetBool("spi"));
     }
@@ -67,6 +70,25 @@ public class LiveTests
         Assert.Equal("Sunset", RenderSettings.skybox.name);
         Host.Click("EXIT");
         Assert.Equal("Menu", Engine.Level);
+    }
+
+    [Fact]
+    public void A_race_of_one_boat_still_loads()
+    {
+        string skippers = Path.Combine(AppContext.BaseDirectory, "data", "WebSocketServer", "ServletSkippers.json");
+        string race = File.ReadAllText(skippers);
+        File.WriteAllText(skippers, "[{\"skipperInshoreTT\":\"101\",\"shortName\":\"AURORA\",\"nationality\":\"ESP\"}]");
+        try
+        {
+            Host.Build("LoadSkippersLive");
+            Host.Frames(4);
+            Assert.True(Host.All<LoadSkippersLive>().Single().loaded);
+            Assert.Equal(Color.black, Host.ColorOf("AURORA"));
+        }
+        finally
+        {
+            File.WriteAllText(skippers, race);
+        }
     }
 
     [Fact]

@@ -56,14 +56,24 @@ public class ReplayTests
     }
 
     [Fact]
-    public void The_end_of_a_track_is_logged_each_frame_and_the_replay_goes_on()
+    public void Boats_share_one_origin_move_smoothly_and_stop_at_the_end_of_their_tracks()
     {
         Host.Build("LoadSkippersBUP");
-        Host.Frames(30);
-        Assert.Contains(Engine.Log, line => line.StartsWith("[error]") && line.EndsWith("(LoadSkippersBUP.Update)"));
-        int errors = Engine.Log.Count(line => line.StartsWith("[error]"));
-        Host.Frames(1);
-        Assert.Equal(errors + 1, Engine.Log.Count(line => line.StartsWith("[error]")));
-        Assert.Equal(new[] { "AURORA", "BRISA", "CIERZO" }, Host.Rows());
+        Host.Frames(4);
+        Transform[] boats = Boats();
+        // The race's origin is 43.3;-3.0: AURORA's 43.3213;-3.0501 and CIERZO's 43.3208;-3.0495
+        // lie on either side of -3.05, and CIERZO crosses it later.
+        Host.Near(new Vector3(-3507, 0, 1491), boats[0].position, 1);
+        Host.Near(new Vector3(-3465, 0, 1456), boats[2].position, 1);
+        for (int i = 0; i < 30; i++)
+        {
+            Vector3[] before = boats.Select(b => b.position).ToArray();
+            Host.Frames(1);
+            for (int b = 0; b < boats.Length; b++)
+                Assert.True((boats[b].position - before[b]).magnitude < 50, boats[b].position + " after " + before[b]);
+        }
+        Assert.DoesNotContain(Engine.Log, line => line.StartsWith("[error]"));
+        // AURORA's last sample, 43.3260;-3.0547.
+        Host.Near(new Vector3(-3829, 0, 1820), boats[0].position, 1);
     }
 }

@@ -21,6 +21,7 @@ namespace UnityEngine
         // What the host sets: each holds for the next frame only, but the axes and the mouse button.
         public static string Click;
         public static readonly HashSet<string> Keys = new HashSet<string>();
+        internal static readonly HashSet<string> KeysBefore = new HashSet<string>();
         public static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
         public static bool MouseDown;
         public static Vector2? Scroll;
@@ -42,6 +43,7 @@ namespace UnityEngine
             Scroll = null;
             MouseDown = false;
             Keys.Clear();
+            KeysBefore.Clear();
             Axes.Clear();
             Log.Clear();
             Controls.Clear();
@@ -192,6 +194,8 @@ namespace UnityEngine
             Controls.Clear();
             Event.current = new Event();
             Send("OnGUI");
+            KeysBefore.Clear();
+            KeysBefore.UnionWith(Keys);
             Keys.Clear();
             Thread.Sleep(Math.Max(0, (int)(Time.deltaTime * 1000 - clock.ElapsedMilliseconds)));
         }

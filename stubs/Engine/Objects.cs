@@ -159,7 +159,12 @@ namespace UnityEngine
 
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
-        public void LookAt(Transform target) => rotation = Quaternion.LookRotation(target.position - position);
+        // As in Unity, a null or destroyed target leaves the rotation as it is.
+        public void LookAt(Transform target)
+        {
+            if (target)
+                rotation = Quaternion.LookRotation(target.position - position);
+        }
 
         internal override Component Copy()
         {

@@ -17,6 +17,9 @@ namespace UnityEngine
     {
         public static bool GetKey(string name) => Engine.Keys.Contains(name);
 
+        // Held in this frame but not in the one before.
+        public static bool GetKeyDown(string name) => GetKey(name) && !Engine.KeysBefore.Contains(name);
+
         // The arrows are held under the names "right", "left", "up" and "down".
         public static bool GetKey(KeyCode key) => GetKey(key.ToString().Replace("Arrow", "").ToLowerInvariant());
 
