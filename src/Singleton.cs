@@ -7,7 +7,7 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T> {
 		{
 			// Unity's bool conversion is false for a destroyed object too, so a reference left
 			// from an unloaded scene triggers a fresh lookup.
-			if (!(bool)_mInstance)
+			if (!_mInstance)
 			{
 				T[] objects = FindObjectsOfType(typeof(T)) as T[];
 
@@ -15,7 +15,7 @@ public class Singleton<T> : MonoBehaviour where T : Singleton<T> {
 				{
 					if (objects.Length == 1)
 					{
-						_mInstance = objects[0] as T;
+						_mInstance = objects[0];
 						_mInstance.gameObject.name = typeof (T).Name;
 	
 						return _mInstance;
