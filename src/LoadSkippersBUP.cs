@@ -106,14 +106,12 @@ public class LoadSkippersBUP : MonoBehaviour {
 				// Only the part after the whole degrees is kept, with its sign, so 43.4567 becomes
 				// 0.4567 and -3.0105 becomes -0.0105; positions must be "lat;lon".
 				float latitud = (float) (double.Parse(position.Split(';')[0], CultureInfo.InvariantCulture) % 1);
-				float latitudRounded = latitudOrigen;
 				float longitud = (float) (double.Parse(position.Split(';')[1], CultureInfo.InvariantCulture) % 1);
-				float longitudRounded = longitudOrigen;
 
 				// Every boat and mark is placed from the same origin; with sizeRatio 70000 and an
 				// origin of 0.5, 0.4567 gives (0.4567 - 0.5) * 70000 ≈ -3031 world units.
-				float latitudScaled = (latitud - latitudRounded) * sizeRatio;
-				float longitudScaled = (longitud - longitudRounded) * sizeRatio;
+				float latitudScaled = (latitud - latitudOrigen) * sizeRatio;
+				float longitudScaled = (longitud - longitudOrigen) * sizeRatio;
 
 				Transform t = skippers[i];
 
@@ -243,12 +241,10 @@ public class LoadSkippersBUP : MonoBehaviour {
 			{
 				string positionInicio = json2[i]["posicionExtremoInicio"].ToString();
 				float latitudInicio = (float) (double.Parse(positionInicio.Split(';')[0], CultureInfo.InvariantCulture) % 1);
-				float latitudRoundedInicio = latitudOrigen;
 				float longitudInicio = (float) (double.Parse(positionInicio.Split(';')[1], CultureInfo.InvariantCulture) % 1);
-				float longitudRoundedInicio = longitudOrigen;
 
-				latitudInicio = (latitudInicio - latitudRoundedInicio) * sizeRatio;
-				longitudInicio = (longitudInicio - longitudRoundedInicio) * sizeRatio;
+				latitudInicio = (latitudInicio - latitudOrigen) * sizeRatio;
+				longitudInicio = (longitudInicio - longitudOrigen) * sizeRatio;
 
 				Transform tInicio = (Transform) Instantiate(leg, new Vector3(longitudInicio, 0, latitudInicio), Quaternion.identity);
 				Debug.Log ("LG: " + latitudInicio + ";" + longitudInicio);
@@ -259,13 +255,11 @@ public class LoadSkippersBUP : MonoBehaviour {
 
 				string positionFin = json2[i]["posicionExtremoFin"].ToString();
 				float latitudFin = (float) (double.Parse(positionFin.Split(';')[0], CultureInfo.InvariantCulture) % 1);
-				float latitudRoundedFin = latitudOrigen;
 				
 				float longitudFin = (float) (double.Parse(positionFin.Split(';')[1], CultureInfo.InvariantCulture) % 1);
-				float longitudRoundedFin = longitudOrigen;
 
-				latitudFin = (latitudFin - latitudRoundedFin) * sizeRatio;
-				longitudFin = (longitudFin - longitudRoundedFin) * sizeRatio;
+				latitudFin = (latitudFin - latitudOrigen) * sizeRatio;
+				longitudFin = (longitudFin - longitudOrigen) * sizeRatio;
 
 				Transform tFin = (Transform) Instantiate(leg, new Vector3(longitudFin, 0, latitudFin), Quaternion.identity);
 				Debug.Log ("LG: " + latitudFin + ";" + longitudFin);
@@ -277,13 +271,11 @@ public class LoadSkippersBUP : MonoBehaviour {
 			{
 				string positionInicio = json2[i]["posicionExtremoInicio"].ToString();
 				float latitudInicio = (float) (double.Parse(positionInicio.Split(';')[0], CultureInfo.InvariantCulture) % 1);
-				float latitudRoundedInicio = latitudOrigen;
 				
 				float longitudInicio = (float) (double.Parse(positionInicio.Split(';')[1], CultureInfo.InvariantCulture) % 1);
-				float longitudRoundedInicio = longitudOrigen;
 
-				latitudInicio = (latitudInicio - latitudRoundedInicio) * sizeRatio;
-				longitudInicio = (longitudInicio - longitudRoundedInicio) * sizeRatio;
+				latitudInicio = (latitudInicio - latitudOrigen) * sizeRatio;
+				longitudInicio = (longitudInicio - longitudOrigen) * sizeRatio;
 
 				Transform tInicio = (Transform) Instantiate(leg, new Vector3(longitudInicio, 0, latitudInicio), Quaternion.identity);
 				Debug.Log ("LG: " + latitudInicio + ";" + longitudInicio);
