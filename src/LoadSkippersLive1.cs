@@ -33,7 +33,7 @@ public class LoadSkippersLive1 : MonoBehaviour {
 	public float acel = 1f;
 	private int sizeRatio = 90000;
 	// The origin of every position: the first one received, rounded to one decimal.
-	float newLong = float.NaN, newLat = float.NaN;
+	float longOrigin = float.NaN, latOrigin = float.NaN;
 	bool firstTime = true;
 	int index = 1;
 	Dictionary<string, Transform> skippers = new Dictionary<string, Transform>();
@@ -164,14 +164,14 @@ public class LoadSkippersLive1 : MonoBehaviour {
 		// then taken relative to the origin. For example, "12.3456;..." gives 0.3456, and with
 		// an origin of 0.3 that leaves 0.0456.
 		float Long = (float)(double.Parse (longSplit.Split (';')[0], CultureInfo.InvariantCulture) % 1);
-		if (float.IsNaN(newLong))
-			newLong = (float)Math.Round(Long, 1);
-		float distLong = Long - newLong;
+		if (float.IsNaN(longOrigin))
+			longOrigin = (float)Math.Round(Long, 1);
+		float distLong = Long - longOrigin;
 
 		float Lat = (float)(double.Parse (longSplit.Split(';') [1], CultureInfo.InvariantCulture) % 1);
-		if (float.IsNaN(newLat))
-			newLat = (float)Math.Round(Lat, 1);
-		float distLat = Lat - newLat;
+		if (float.IsNaN(latOrigin))
+			latOrigin = (float)Math.Round(Lat, 1);
+		float distLat = Lat - latOrigin;
 
 		// Latitude maps to x and longitude to z. With sizeRatio 90000, 0.0456 becomes about 4104
 		// units.
@@ -188,14 +188,14 @@ public class LoadSkippersLive1 : MonoBehaviour {
 
 		string longSplit = parameters[3].ToString();
 		float Long = (float)(double.Parse (longSplit.Split (';')[0], CultureInfo.InvariantCulture) % 1);
-		if (float.IsNaN(newLong))
-			newLong = (float)Math.Round(Long, 1);
-		float distLong = Long - newLong;
+		if (float.IsNaN(longOrigin))
+			longOrigin = (float)Math.Round(Long, 1);
+		float distLong = Long - longOrigin;
 
 		float Lat = (float)(double.Parse (longSplit.Split(';') [1], CultureInfo.InvariantCulture) % 1);
-		if (float.IsNaN(newLat))
-			newLat = (float)Math.Round(Lat, 1);
-		float distLat = Lat - newLat;
+		if (float.IsNaN(latOrigin))
+			latOrigin = (float)Math.Round(Lat, 1);
+		float distLat = Lat - latOrigin;
 
 		float x = distLat * sizeRatio;
 		float z = distLong * sizeRatio;
