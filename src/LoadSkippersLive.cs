@@ -633,7 +633,7 @@ public class LoadSkippersLive : MonoBehaviour
 
     private void updateSkipper (string[] parameters)
     {
-        string wgs84xy = parameters [3].ToString ();
+        string wgs84xy = parameters [3];
         // Only the part after the whole degrees is kept, with its sign. The pair must be
         // separated by ';', or the indexing throws.
         float x = (float)(double.Parse (wgs84xy.Split(";"[0])[0], CultureInfo.InvariantCulture) % 1);
@@ -655,7 +655,7 @@ public class LoadSkippersLive : MonoBehaviour
 
     private void updateLeg (string[] parameters)
     {
-        string wgs84xy = parameters [3].ToString ();
+        string wgs84xy = parameters [3];
         float x = (float)(double.Parse (wgs84xy.Split(";"[0])[0], CultureInfo.InvariantCulture) % 1);
         if (float.IsNaN (xzero))
             xzero = (float)Math.Round (x, 1);

@@ -158,7 +158,7 @@ public class LoadSkippersLive1 : MonoBehaviour {
 
 	void updateSkipper(string[] parameters) {
 
-		string longSplit = parameters[3].ToString();
+		string longSplit = parameters[3];
 		// Only the part after the whole degrees is kept, with its sign, so whole degrees are
 		// dropped. parameters[3] must look like "a;b", or Split/indexing throws. The value is
 		// then taken relative to the origin. For example, "12.3456;..." gives 0.3456, and with
@@ -186,7 +186,7 @@ public class LoadSkippersLive1 : MonoBehaviour {
 
 	void updateLeg(string[] parameters) {
 
-		string longSplit = parameters[3].ToString();
+		string longSplit = parameters[3];
 		float Long = (float)(double.Parse (longSplit.Split (';')[0], CultureInfo.InvariantCulture) % 1);
 		if (float.IsNaN(longOrigin))
 			longOrigin = (float)Math.Round(Long, 1);
