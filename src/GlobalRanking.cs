@@ -112,9 +112,9 @@ public class GlobalRanking : MonoBehaviour
                 // becomes "02:05".
                 int seconds = int.Parse(rankingList[i]["time"].ToString());
 
-                int d = seconds / 60;
-                int m = seconds - d * 60;
-                string time = string.Format("{0:00}:{1:00}", d, m);
+                int min = seconds / 60;
+                int sec = seconds - min * 60;
+                string time = string.Format("{0:00}:{1:00}", min, sec);
                 GUILayout.Button(time, GUILayout.Width(150));
 
                 GUILayout.EndHorizontal();
