@@ -95,7 +95,7 @@ public class SubCamera : MonoBehaviour {
 		// Narrow screens and mobiles scale the whole 1200x700 layout down. Wider screens keep
 		// scale 1, and the extra pixels shift the areas right: half of it centres the race clock,
 		// and all of it keeps the view buttons on the right edge.
-		if(Screen.width < 1200 || Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer){
+		if(Screen.width < refX || Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer){
 			matrix = Matrix4x4.TRS(new Vector3(0,0,0), Quaternion.identity, new Vector3((Screen.width/refX), (Screen.height/refY), 1));
 			screenWidth = 0;
 			screenHeight = 0;
@@ -107,7 +107,7 @@ public class SubCamera : MonoBehaviour {
 	}
 
 	float deg2rad(float deg){
-		return deg * 3.1415927f / 180f;
+		return deg * Mathf.PI / 180f;
 	}
 
 	public Vector3 convertPosition(string position){

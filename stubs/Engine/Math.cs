@@ -161,7 +161,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Deg2Rad = MathF.PI / 180, Rad2Deg = 180 / MathF.PI;
+        public const float PI = MathF.PI, Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
 
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Max(float a, float b) => Math.Max(a, b);
