@@ -24,7 +24,7 @@ public class SubCamera : MonoBehaviour {
 	public Material spaceSkybox;
 
 	private Camera c;
-	private GameObject e;
+	private GameObject ground;
 	private GameObject origin;
 
 	public Transform circleLeg;
@@ -49,7 +49,7 @@ public class SubCamera : MonoBehaviour {
 		float refX = 1200, refY = 700;
 
 		c = GameObject.Find("CameraWorld").GetComponent<Camera>();
-		e = GameObject.Find("Ground");
+		ground = GameObject.Find("Ground");
 		cWorld = GameObject.Find("CameraWorld");
 		cOcean = GameObject.Find("CameraOcean");
 		oceanGrid = GameObject.Find("Ocean Grid");
@@ -73,7 +73,7 @@ public class SubCamera : MonoBehaviour {
 		tracking.Add ("25.42;-77.72");
 		tracking.Add ("25.73;-80.13");
 
-		LineInicio = Instantiate (circleLeg, e.transform.position, Quaternion.identity) as Transform;
+		LineInicio = Instantiate (circleLeg, ground.transform.position, Quaternion.identity) as Transform;
 		line = LineInicio.GetComponent<LineRenderer>();
 		// The vertex count must equal the number of tracking points before Update sets them by
 		// index.
@@ -242,24 +242,24 @@ public class SubCamera : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if(first){
-			e.transform.rotation = Quaternion.Euler(0,0,0);
+			ground.transform.rotation = Quaternion.Euler(0,0,0);
 			for (int x = 0; x < tracking.Count; x++) {
 				line.SetPosition(x, convertPosition (tracking[x]));
 			}
 			first = false;
-			LineInicio.position = e.transform.position;
-			LineInicio.rotation = e.transform.rotation;
+			LineInicio.position = ground.transform.position;
+			LineInicio.rotation = ground.transform.rotation;
 		}
         if (Input.GetMouseButton(0))
         {
             mouseXAmount = -Input.GetAxis("Mouse X") * 2;
             mouseYAmount = Input.GetAxis("Mouse Y") * 2;
 
-			e.transform.Rotate(mouseYAmount, mouseXAmount, 0 );
+			ground.transform.Rotate(mouseYAmount, mouseXAmount, 0 );
         }
 
 		if (browser.Equals("chrome")) {
-				Camera.main.transform.position = Vector3.MoveTowards(c.transform.position, e.transform.position, Input.GetAxis("Mouse ScrollWheel") * 5 * Time.deltaTime);
+				Camera.main.transform.position = Vector3.MoveTowards(c.transform.position, ground.transform.position, Input.GetAxis("Mouse ScrollWheel") * 5 * Time.deltaTime);
 		}
 	}
 
@@ -315,7 +315,7 @@ public class SubCamera : MonoBehaviour {
 			zoom = delta.magnitude;
 		}
 			// A positive zoom moves the globe toward the camera and a negative one moves it away.
-			e.transform.position = Vector3.MoveTowards(e.transform.position, c.transform.position, zoom * 50 * Time.deltaTime);
+			ground.transform.position = Vector3.MoveTowards(ground.transform.position, c.transform.position, zoom * 50 * Time.deltaTime);
 			// The points are in the globe's own space, so they stay on it as it moves.
 			for (int x = 0; x < tracking.Count; x++) {
 				line.SetPosition(x, convertPosition (tracking[x]));
